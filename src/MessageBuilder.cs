@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
+using ScalesSyrifen;
 
 // Классы для обработки параметров
 /// <summary>
@@ -367,6 +368,10 @@ public class Metrologic : ICloneable
         return max_value;
     }
 }
+/// <summary>
+/// Единицы измерения веса
+/// </summary>
+public enum Units { Kilogramm }
 /// <summary>
 /// Схема данных готового результата взвешивания
 /// </summary>

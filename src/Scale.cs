@@ -2,6 +2,10 @@ using System;
 using System.Threading;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ScalesSyrifen;
+
+public enum TypeDLC { NO_DLC, DLC_A, DLC_TB, DLC_4D }
+public enum iParam { Max, Min, e, T, Fix, PO_Ver, PO_KS, CalCode }
 
 public class Scale
 {

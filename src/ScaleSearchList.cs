@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.IO.Ports;
+using ScalesSyrifen;
 
 #region class ScaleSearchList
 /// <summary>
