@@ -103,7 +103,7 @@ public class EthernetParam : ICloneable
         // When the interface is off, only "Выключен" is returned and no field is read.
         return
             !Ethernet_IsUse ? "Выключен" :
-            string.Format("IP: {1}{0}Mask: {2}{0}Gate: {3}{0}Port:{4}{0}Текущий IP: {5}{0}MAC: {6}{0}Статус: {7}", _split, Ethernet_IP, Ethernet_Mask, Ethernet_Gate, Ethernet_CUR_IP, Ethernet_MAC, Ethernet_Status);
+            string.Format("IP: {1}{0}Mask: {2}{0}Gate: {3}{0}Port:{4}{0}Текущий IP: {5}{0}MAC: {6}{0}Статус: {7}", _split, Ethernet_IP, Ethernet_Mask, Ethernet_Gate, Ethernet_Port, Ethernet_CUR_IP, Ethernet_MAC, Ethernet_Status);
     }
     #endregion
 }
@@ -214,7 +214,7 @@ public class WifiParam : ICloneable
         if (_split == "") _split = ",";
         return
             !WiFi_IsUse ? "Выключен" :
-            string.Format("SSID: {8}{0}Key{9}{0}IP: {1}{0}Mask: {2}{0}Gate: {3}{0}Port:{4}{0}Текущий IP: {5}{0}MAC: {6}{0}Статус: {7}", _split, WiFi_IP, WiFi_Mask, WiFi_Gate, WiFi_CUR_IP, WiFi_MAC, WiFi_Status, WiFi_SSID, WiFi_PWD);
+            string.Format("SSID: {8}{0}Key{9}{0}IP: {1}{0}Mask: {2}{0}Gate: {3}{0}Port:{4}{0}Текущий IP: {5}{0}MAC: {6}{0}Статус: {7}", _split, WiFi_IP, WiFi_Mask, WiFi_Gate, WiFi_Port, WiFi_CUR_IP, WiFi_MAC, WiFi_Status, WiFi_SSID, WiFi_PWD);
     }
     #endregion
 }

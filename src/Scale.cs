@@ -588,15 +588,14 @@ public class Scale
 	}
 
     /// <summary>
-    /// ThreadState is compared exactly with Running. While the reader is inside Thread.Sleep it
-    /// reports WaitSleepJoin, and this returns false. An exception while reading the state also
-    /// gives false.
+    /// Tells whether the reader thread is alive, sleeping or not. An exception while reading the
+    /// state gives false.
     /// </summary>
     public bool GetScaleProcessStatus()
     {
         try
         {
-            if (ThreadReadScaleProcess.ThreadState == ThreadState.Running) return true;
+            if (ThreadReadScaleProcess.IsAlive) return true;
         }
         catch { }
         return false;

@@ -616,6 +616,8 @@ namespace ScalesSyrifen
                 try
                 {
                     udp = new UdpClient();
+                    // A subnet broadcast is refused unless the socket allows broadcasts.
+                    udp.EnableBroadcast = true;
                     byte[] mdata;
                     string[] _ips = addres[i].ToString().Split(new char[] { '.', ',', ':', ';' });
                     // The broadcast address is built from the first three octets, which assumes a
