@@ -88,15 +88,36 @@ namespace ScalesTerminal.Tests
         }
 
         /// <summary>
-        /// Starts MainForm as the program does, its search finding the stand-in.
+        /// Starts MainForm as the program does, its search finding a stand-in with the load given,
+        /// runs _test and closes the window.
         /// </summary>
-        public static MainForm Start()
+        public static void Run(int _load, Action<MainForm, Terminal> _test)
         {
             InNamespace();
-            MainForm _form = new MainForm();
-            _form.Show();
-            Assert.True(Wait(() => _form.mScale != null && _form.mScale.GetAllScaleData().Error == 0 && _form.mScale.GetProt100Version() == 3));
-            return _form;
+            using (Terminal _terminal = new Terminal(Port, _load))
+            {
+                MainForm _form = new MainForm();
+                try
+                {
+                    _form.Show();
+                    Assert.True(Wait(() => _form.mScale != null && _form.mScale.GetAllScaleData().Error == 0 && _form.mScale.GetProt100Version() == 3));
+                    _test(_form, _terminal);
+                }
+                finally
+                {
+                    _form.Close();
+                }
+            }
+        }
+
+        public static string Text(Control _parent, string _name)
+        {
+            return Find<Control>(_parent, _name).Text;
+        }
+
+        public static void Click(Control _parent, string _name)
+        {
+            Find<Button>(_parent, _name).PerformClick();
         }
     }
 
