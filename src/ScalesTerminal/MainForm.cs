@@ -45,7 +45,7 @@ namespace ScalesTerminal
         {
             F_Dialog _dialog = new F_Dialog("Поиск весов...");
             _dialog.Show();
-            _dialog.Update();
+            Application.DoEvents();
             List<ScaleData> _list = new ScaleSearchList().GetScales();
             _dialog.Close();
 
