@@ -410,8 +410,8 @@ namespace ScalesTerminal
         }
 
         /// <summary>
-        /// A key code of 0 shows "&lt;Нет&gt;". Point == 1 shows picRadioZpt as on, and any other
-        /// value shows picRadioPoint as on.
+        /// A key code of 0 shows "&lt;Нет&gt;". Point == 1 shows picRadioPoint as on, and any other
+        /// value shows picRadioZpt as on.
         /// </summary>
         private void UpdateHotKeysParameters() {
             byte[] sby = new byte[1];
@@ -422,12 +422,12 @@ namespace ScalesTerminal
             cCtrlKey.Text = ContrlKeys.GetTextCTRLKey(sKey.CntrlKey);
 
             if (sKey.Point == 1) {
-                picRadioPoint.Image = Properties.Resources.Radio_Off;
-                picRadioZpt.Image = Properties.Resources.Radio_On;
-            }
-            else {
                 picRadioPoint.Image = Properties.Resources.Radio_On;
                 picRadioZpt.Image = Properties.Resources.Radio_Off;
+            }
+            else {
+                picRadioPoint.Image = Properties.Resources.Radio_Off;
+                picRadioZpt.Image = Properties.Resources.Radio_On;
             }
         }
 

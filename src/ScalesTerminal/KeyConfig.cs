@@ -1,12 +1,14 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Serialization;
 
 namespace ScalesTerminal
 {
     /// <summary>
     /// Настройки горячей клавиши вывода веса
     /// </summary>
-    [Serializable]
     public class KeyConfig : ICloneable
     {
         /// <summary>
@@ -55,6 +57,50 @@ namespace ScalesTerminal
         {
             int _i = Array.IndexOf(sKeys, _text);
             return _i < 0 ? 0 : (int)mKeys[_i];
+        }
+    }
+
+    /// <summary>
+    /// Хранилище настроек горячей клавиши, рядом с TareData.u7
+    /// </summary>
+    class KeyConfigStore
+    {
+        const string fName = "KeyData.u7";
+
+        static string GetPath()
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fName);
+        }
+
+        /// <summary>
+        /// The defaults when the file is missing or cannot be read.
+        /// </summary>
+        public static KeyConfig GetKeyConfig()
+        {
+            try
+            {
+                XmlReaderSettings _settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                using (FileStream _fs = new FileStream(GetPath(), FileMode.Open))
+                    return (KeyConfig)new XmlSerializer(typeof(KeyConfig)).Deserialize(XmlReader.Create(_fs, _settings));
+            }
+            catch
+            {
+                return new KeyConfig();
+            }
+        }
+
+        public static bool SetKeyConfig(KeyConfig _key)
+        {
+            try
+            {
+                using (FileStream _fs = new FileStream(GetPath(), FileMode.Create))
+                    new XmlSerializer(typeof(KeyConfig)).Serialize(_fs, _key);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
         }
     }
 }

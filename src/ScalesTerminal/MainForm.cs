@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ScalesTerminal
@@ -8,7 +9,7 @@ namespace ScalesTerminal
     public class MainForm : Form
     {
         public Scale mScale;
-        private KeyConfig key = new KeyConfig();
+        private KeyConfig key = KeyConfigStore.GetKeyConfig();
         private List<LocSize> mLocSize = new List<LocSize>();
         private System.ComponentModel.IContainer components;
         private Timer tUpdate;
@@ -21,6 +22,22 @@ namespace ScalesTerminal
         private Label lTare;
         private Button bZero;
         private Button bSettings;
+
+        private delegate IntPtr LowLevelKeyboardProc(int nCode, IntPtr wParam, IntPtr lParam);
+        [DllImport("user32.dll")]
+        private static extern IntPtr SetWindowsHookEx(int idHook, LowLevelKeyboardProc lpfn, IntPtr hMod, uint dwThreadId);
+        [DllImport("user32.dll")]
+        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
+        [DllImport("user32.dll")]
+        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+        [DllImport("user32.dll")]
+        private static extern short GetAsyncKeyState(int vKey);
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetModuleHandle(string lpModuleName);
+        private const int WH_KEYBOARD_LL = 13, WM_KEYDOWN = 0x100, WM_SYSKEYDOWN = 0x104;
+        // Kept in a field so that the collector does not take the delegate the hook calls.
+        private LowLevelKeyboardProc mHookProc;
+        private IntPtr mHook = IntPtr.Zero;
 
         public MainForm()
         {
@@ -58,6 +75,38 @@ namespace ScalesTerminal
             }
             mScale = new Scale(_scale.Connection, _scale.Is57600 ? 57600 : 4800);
             tUpdate.Start();
+            // Mono has no user32: the hot key works on Windows only.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                mHookProc = HookProc;
+                mHook = SetWindowsHookEx(WH_KEYBOARD_LL, mHookProc, GetModuleHandle(null), 0);
+            }
+        }
+
+        /// <summary>
+        /// Types the weight into the active window on the chosen key while the modifier is held, or
+        /// on the modifier alone when no key is chosen.
+        /// </summary>
+        private IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam)
+        {
+            if (nCode >= 0 && ((int)wParam == WM_KEYDOWN || (int)wParam == WM_SYSKEYDOWN))
+            {
+                int _vk = Marshal.ReadInt32(lParam);
+                bool _modifier = _vk == key.CntrlKey ||
+                    (key.CntrlKey == (int)Keys.ControlKey && (_vk == (int)Keys.LControlKey || _vk == (int)Keys.RControlKey));
+                if (key.Key == 0 ? _modifier : _vk == key.Key && GetAsyncKeyState(key.CntrlKey) < 0)
+                    BeginInvoke(new Action(() => SendKeys.SendWait(GetHotKeyText())));
+            }
+            return CallNextHookEx(mHook, nCode, wParam, lParam);
+        }
+
+        /// <summary>
+        /// The weight as the hot key types it, with the decimal separator that Point chooses.
+        /// </summary>
+        internal string GetHotKeyText()
+        {
+            string _weight = mScale.GetWegth();
+            return key.Point == 1 ? _weight.Replace(',', '.') : _weight.Replace('.', ',');
         }
 
         private void tUpdate_Tick(object sender, EventArgs e)
@@ -82,6 +131,11 @@ namespace ScalesTerminal
             using (F_SettinhsCalibrate _settings = new F_SettinhsCalibrate(this, key))
             {
                 _settings.ShowDialog();
+                if (_settings.newKey != null)
+                {
+                    key = _settings.newKey;
+                    if (!KeyConfigStore.SetKeyConfig(key)) Errors.ShowErrorDialog("Не удалось сохранить горячие клавиши.");
+                }
             }
         }
 
@@ -93,6 +147,7 @@ namespace ScalesTerminal
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             tUpdate.Stop();
+            if (mHook != IntPtr.Zero) UnhookWindowsHookEx(mHook);
             // The reader thread is a foreground thread and would keep the process alive.
             if (mScale != null) mScale.ScaleClose();
         }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -146,6 +148,64 @@ namespace ScalesTerminal.Tests
                 }
                 Assert.Equal(new[] { "bTabInfo", "bTabCalibrate", "bTabTare" }, _refused);
                 Assert.True(Ui.Find<Panel>(_settings, "panelHotKeys").Visible);
+            }
+            finally
+            {
+                _settings.Close();
+                _form.mScale.ScaleClose();
+            }
+        }
+    
+        [Fact]
+        public void HotKeyConfigurationLastsAndChoosesTheSeparator()
+        {
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "KeyData.u7"));
+            string[] _typed = new string[2];
+            string[] _shown = null;
+            Ui.Run(1250, (_form, _terminal) =>
+            {
+                Ui.OnShown<F_SettinhsCalibrate>(_s =>
+                {
+                    Ui.Click(_s, "bTabHotKey");
+                    Ui.Find<ComboBox>(_s, "cCtrlKey").SelectedIndex = 4;
+                    Ui.Find<ComboBox>(_s, "cHotKey").SelectedIndex = 2;
+                    Ui.Click(_s, "bSetDivisionPoint");
+                    Ui.Click(_s, "bStoreHotKeys");
+                    _s.Close();
+                });
+                Ui.Click(_form, "bSettings");
+                _typed[0] = _form.GetHotKeyText();
+            });
+            Ui.Run(1250, (_form, _terminal) =>
+            {
+                Ui.OnShown<F_SettinhsCalibrate>(_s =>
+                {
+                    Ui.Click(_s, "bTabHotKey");
+                    _shown = new[] { Ui.Text(_s, "cCtrlKey"), Ui.Text(_s, "cHotKey") };
+                    Ui.Click(_s, "bSetDivisionZpt");
+                    Ui.Click(_s, "bStoreHotKeys");
+                    _s.Close();
+                });
+                Ui.Click(_form, "bSettings");
+                _typed[1] = _form.GetHotKeyText();
+            });
+            Assert.Equal(new[] { "ScrlLock", "D" }, _shown);
+            Assert.Equal(new[] { "1.250", "1,250" }, _typed);
+        }
+
+        [Fact]
+        public void RadioLightsTheChosenSeparator()
+        {
+            MainForm _form = new MainForm { mScale = new Scale("127.0.0.1:1", 57600) };
+            F_SettinhsCalibrate _settings = new F_SettinhsCalibrate(_form, new KeyConfig { Point = 1 });
+            try
+            {
+                _settings.Show();
+                Color _on = Properties.Resources.Radio_On.GetPixel(9, 8);
+                Func<string, bool> _lit = _name => ((Bitmap)Ui.Find<PictureBox>(_settings, _name).Image).GetPixel(9, 8) == _on;
+                Assert.Equal(new[] { true, false }, new[] { _lit("picRadioPoint"), _lit("picRadioZpt") });
+                Ui.Click(_settings, "bSetDivisionZpt");
+                Assert.Equal(new[] { false, true }, new[] { _lit("picRadioPoint"), _lit("picRadioZpt") });
             }
             finally
             {
