@@ -790,7 +790,7 @@ namespace ScalesTerminal
         /// clears the box if the caret is at 0. Setting Text raises TextChanged again, so the check
         /// repeats until the text matches. Example: "1.2a" with the caret at 4 becomes "1.2".
         /// </summary>
-        public void UpdateTextBoxForFloat(TextBox _textBox, bool isDecimalEnable)
+        public static void UpdateTextBoxForFloat(TextBox _textBox, bool isDecimalEnable)
         {
             string pattern = isDecimalEnable ? @"^\d+[\.,]?\d*$"  : @"^\d+$" ;
             

@@ -136,7 +136,38 @@ namespace ScalesTerminal
                     key = _settings.newKey;
                     if (!KeyConfigStore.SetKeyConfig(key)) Errors.ShowErrorDialog("Не удалось сохранить горячие клавиши.");
                 }
+                if (_settings.isEnterCalibrate) Calibrate();
             }
+        }
+
+        /// <summary>
+        /// Puts the terminal into calibration mode with the code the dialog accepted, then sends the
+        /// mass of the reference weight, typed in kilograms, in grams.
+        /// </summary>
+        private void Calibrate()
+        {
+            if (!mScale.EnterCalibrate(Int32.Parse(mScale.GetCalCode())))
+            {
+                Errors.ShowErrorDialog(String.Format("Ошибка входа в юстировку, код {0}.", mScale.GetErrorCode()));
+                return;
+            }
+            string _mass;
+            using (F_CalibrateMass _form = new F_CalibrateMass())
+            {
+                _form.ShowDialog();
+                _mass = _form.Mass;
+            }
+            double _kg;
+            if (!Double.TryParse(_mass.Replace('.', ','), out _kg))
+            {
+                Errors.ShowErrorDialog("Ошибка ввода массы груза.");
+                return;
+            }
+            // Kilograms to whole grams by truncation, as the tare.
+            if (mScale.SetCalibrate((int)(_kg * 1000.0)))
+                Errors.ShowErrorDialog("Юстировка выполнена.");
+            else
+                Errors.ShowErrorDialog(String.Format("Ошибка юстировки, код {0}.", mScale.GetErrorCode()));
         }
 
         private void MainForm_Resize(object sender, EventArgs e)

@@ -213,5 +213,53 @@ namespace ScalesTerminal.Tests
                 _form.mScale.ScaleClose();
             }
         }
+    
+        [Fact]
+        public void CalibrationSendsTheReferenceMass()
+        {
+            Ui.Run(1250, (_form, _terminal) =>
+            {
+                string _result = null;
+                Ui.OnShown<F_SettinhsCalibrate>(_s =>
+                {
+                    Ui.Click(_s, "bTabCalibrate");
+                    Ui.Find<TextBox>(_s, "tEnterCalCode").Text = "123456";
+                    Ui.Click(_s, "bEnterCalibrate");
+                });
+                Ui.OnShown<F_CalibrateMass>(_m => { Ui.Find<TextBox>(_m, "tMass").Text = "2.5"; Ui.Click(_m, "bOK"); });
+                Ui.OnShown<ErrorShow>(_e => { _result = Ui.Text(_e, "lMessage"); Ui.Click(_e, "bClose"); });
+                Ui.Click(_form, "bSettings");
+                Assert.Equal("Юстировка выполнена.", _result);
+                Assert.True(Ui.Wait(() => Ui.Text(_form, "lWeight") == "2,500"));
+            });
+        }
+
+        [Fact]
+        public void CalibrationRefusesAWrongCodeAndAnEmptyMass()
+        {
+            Ui.Run(1250, (_form, _terminal) =>
+            {
+                string _warning = null, _result = null;
+                Ui.OnShown<F_SettinhsCalibrate>(_s =>
+                {
+                    Ui.Click(_s, "bTabCalibrate");
+                    TextBox _code = Ui.Find<TextBox>(_s, "tEnterCalCode");
+                    _code.Text = "654321";
+                    Ui.Click(_s, "bEnterCalibrate");
+                    _warning = Ui.Text(_s, "lWarningText");
+                    Ui.Click(_s, "bExitFromCal");
+                    _code.Text = "123456";
+                    Ui.Click(_s, "bEnterCalibrate");
+                });
+                Ui.OnShown<F_CalibrateMass>(_m => Ui.Click(_m, "bOK"));
+                Ui.OnShown<ErrorShow>(_e => { _result = Ui.Text(_e, "lMessage"); Ui.Click(_e, "bClose"); });
+                Ui.Click(_form, "bSettings");
+                Assert.Equal("Введите верный код юстировки.", _warning);
+                Assert.Equal("Ошибка ввода массы груза.", _result);
+                // Nothing was sent: the terminal still waits for the mass, and the weight is as it was.
+                Assert.True(_terminal.Calibrating);
+                Assert.Equal("1,250", _form.mScale.GetWegth());
+            });
+        }
     }
 }
