@@ -5,7 +5,8 @@
 # /dev/null bound over each /dev/ttyS*. The pair's other end is a second namespace, "scales-lan",
 # holding the rest of 192.0.2.0/24: hosts that answer a ping and run no terminal. Under Mono each
 # unanswered ping holds a pool thread for its 3 s timeout, and the pool grows too slowly for the
-# search's callbacks to run within its wait. Needs root. Starts Xvfb when there is no DISPLAY.
+# search's callbacks to run within its wait. Needs root. Starts Xvfb when there is no DISPLAY, and
+# points fontconfig at stubs/fonts.conf, so that Mono measures the forms' fonts as Windows does.
 NS=scales
 LAN=scales-lan
 ip netns del $NS 2>/dev/null
@@ -23,6 +24,8 @@ seq 3 254 | sed 's|.*|addr add 192.0.2.&/32 dev veth1|' | ip -n $LAN -batch -
 ip -n $LAN link set veth1 up
 mkdir -p /etc/netns/$NS
 printf '127.0.0.1 localhost\n192.0.2.1 %s\n' "$(hostname)" > /etc/netns/$NS/hosts
+FONTCONFIG_FILE=$(cd "$(dirname "$0")" && pwd)/fonts.conf
+export FONTCONFIG_FILE
 set +e
 if [ -z "$DISPLAY" ]; then
   Xvfb :99 -nolisten tcp >/dev/null 2>&1 &
