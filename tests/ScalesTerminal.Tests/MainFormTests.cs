@@ -16,9 +16,9 @@ namespace ScalesTerminal.Tests
             MainForm _closed = null;
             Ui.Run(1250, (_form, _terminal) =>
             {
-                Assert.True(Ui.Wait(() => Ui.Text(_form, "lWeight") == "1,250"));
-                Assert.Equal(new[] { "1001, Весы 1", "Ethernet:192.0.2.1:5001", "Тара: 0,000" },
-                    new[] { Ui.Text(_form, "lName"), Ui.Text(_form, "lConnection"), Ui.Text(_form, "lTare") });
+                // The reader takes the first weight before the terminal's name and address.
+                Assert.True(Ui.Wait(() => Ui.Text(_form, "lWeight") == "1,250" && Ui.Text(_form, "lName") == "1001, Весы 1"));
+                Assert.Equal(new[] { "Ethernet:192.0.2.1:5001", "Тара: 0,000" }, new[] { Ui.Text(_form, "lConnection"), Ui.Text(_form, "lTare") });
                 Assert.Equal(Color.Lime, Ui.Find<Label>(_form, "lStable").ForeColor);
 
                 Label _weight = Ui.Find<Label>(_form, "lWeight");
