@@ -255,7 +255,7 @@ public class Scale
                                             // then returns 0.
                                             if (scalesSyrifenLocal.mConnection.P100Version > 2)
                                             {
-                                                if (scalesSyrifenLocal.ReadBaseParameters() == 0)
+                                                if ((res = scalesSyrifenLocal.ReadBaseParameters()) == 0)
                                                 {
                                                     Scale.Info obj3;
                                                     lock (obj3 = mInfo)
@@ -266,6 +266,7 @@ public class Scale
                                                 else
                                                 {
                                                     Flags._error = true;
+                                                    Flags._value_error = res;
                                                     Flags.SetBusy();
                                                 }
                                             }
@@ -460,8 +461,8 @@ public class Scale
                                         if (Flags._get_settings)
                                         {
                                             res = scalesSyrifenLocal.ReadEthernetSettings();
-                                            res = scalesSyrifenLocal.ReadWifiSSID();
-                                            res = scalesSyrifenLocal.ReadWifiIP();
+                                            res |= scalesSyrifenLocal.ReadWifiSSID();
+                                            res |= scalesSyrifenLocal.ReadWifiIP();
                                             if (scalesSyrifenLocal.ReadSerialIDs() == 0)
                                             {
                                                 Scale_IDs = scalesSyrifenLocal.Scale_IDs;
@@ -469,8 +470,8 @@ public class Scale
                                                 lock (obj3 = mInfo)
                                                     mInfo.UpdateTypeDLC(Scale_IDs);
                                             }
-                                            res = scalesSyrifenLocal.ReadScaleSystemInfo();
-                                            res = scalesSyrifenLocal.ReadScaleState();
+                                            res |= scalesSyrifenLocal.ReadScaleSystemInfo();
+                                            res |= scalesSyrifenLocal.ReadScaleState();
                                             EthernetParam obj12;
                                             lock (obj12 = mEthParam)
                                             {
@@ -488,7 +489,7 @@ public class Scale
                                             lock (obj = Flags)
                                             {
                                                 Flags._get_settings = false;
-                                                Flags._error = true;
+                                                Flags._error = res != 0;
                                                 Flags.SetBusy();
                                             }
                                         }

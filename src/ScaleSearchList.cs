@@ -157,7 +157,7 @@ internal class ScaleSearchList
         switch (_scale.buff[5])
         {
             case 1:
-                log_str.Add(String.Format("{0},Receive 01", _scale.ComPort));
+                lock (log_str) log_str.Add(String.Format("{0},Receive 01", _scale.ComPort));
                 _scale.mScaleData.IDN = string.Format("{0:X2}{1:X2}{2:X2}", _scale.buff[8], _scale.buff[9], _scale.buff[10]);
                 SerialNum = _scale.buff[11] + _scale.buff[12] * 256 + _scale.buff[13] * 65536 + _scale.buff[14] * 16777216;
                 _scale.mScaleData.SN = SerialNum.ToString();
@@ -168,7 +168,7 @@ internal class ScaleSearchList
                 _scale.mScaleData.IsScale = true;
                 return true;
             case 0x50:
-                log_str.Add(String.Format("{0},Receive 50", _scale.ComPort));
+                lock (log_str) log_str.Add(String.Format("{0},Receive 50", _scale.ComPort));
                 SerialNum = _scale.buff[6] + _scale.buff[7] * 256 + _scale.buff[8] * 65536 + _scale.buff[9] * 16777216;
                 _scale.mScaleData.SN = SerialNum.ToString();
                 _scale.mScaleData.Interrface = 0;
@@ -176,12 +176,12 @@ internal class ScaleSearchList
             case 0x10:
             case 0x14:
             case 0x28:
-                log_str.Add(String.Format("{0},Receive {1}", _scale.ComPort, _scale.buff[5]));
+                lock (log_str) log_str.Add(String.Format("{0},Receive {1}", _scale.ComPort, _scale.buff[5]));
                 _scale.mScaleData.IsScale = true;
                 _scale.mScaleData.Connection = _scale.ComPort;
                 return true;
             default:
-                log_str.Add(String.Format("Err {0},Receive {1}", _scale.ComPort, _scale.buff[5]));
+                lock (log_str) log_str.Add(String.Format("Err {0},Receive {1}", _scale.ComPort, _scale.buff[5]));
                 return false;
         }
     }
@@ -189,15 +189,15 @@ internal class ScaleSearchList
     #region private void pingSender_Complete(object sender, PingCompletedEventArgs e)
     private void pingSender_Complete(object sender, PingCompletedEventArgs e)
     {
+        ((Ping)sender).Dispose();
         if (e.Cancelled)
         {
-            ((AutoResetEvent)e.UserState).Set();
             return;
         }
 
-        if (e.Error != null)
+        // Mono reports a ping that could not be sent with no error and no reply.
+        if (e.Error != null || e.Reply == null)
         {
-            ((AutoResetEvent)e.UserState).Set();
             return;
         }
 
@@ -206,7 +206,7 @@ internal class ScaleSearchList
         // UserState is the IPp that StartListIP passed to SendAsync.
         IPAddress u2_ip_p1 = ((IPp)e.UserState).ip;
         IPAddress u = ((IPp)e.UserState).cur_ip;
-        if ((reply.Status == System.Net.NetworkInformation.IPStatus.Success) && u != u2_ip_p1)
+        if ((reply.Status == System.Net.NetworkInformation.IPStatus.Success) && !u.Equals(u2_ip_p1))
         {
             mySocket = new TcpClient(AddressFamily.InterNetwork);
             // A scale is then probed on the configured port. ConnectCallback starts the command
@@ -216,7 +216,7 @@ internal class ScaleSearchList
             TCPp t1 = new TCPp(u2_ip_p1, IPPort, mySocket);
             mySocket.BeginConnect(u2_ip_p1, IPPort, ConnectCallback, t1);
             string s_str = String.Format("Send Connect: {0},{1},{2},{3}", u2_ip_p1.ToString(), u.ToString(), reply.Address.ToString(), reply.Status.ToString());
-            logIP_str.Add(s_str);
+            lock (logIP_str) logIP_str.Add(s_str);
         }
     }
     #endregion private void pingSender_Complete(object sender, PingCompletedEventArgs e)
@@ -244,7 +244,7 @@ internal class ScaleSearchList
         }
 
         mySocket = new TcpClient(AddressFamily.InterNetwork);
-        logIP_str.Add("Find UDP IP " + e.Address.ToString() + " Send Connewct");
+        lock (logIP_str) logIP_str.Add("Find UDP IP " + e.Address.ToString() + " Send Connewct");
         mySocket.ReceiveTimeout = 1000;
 
         TCPp t1 = new TCPp(e.Address, IPPort, mySocket);
@@ -261,7 +261,7 @@ internal class ScaleSearchList
     /// </summary>
     private void Receive_Callback(IAsyncResult ar)
     {
-        log_str.Add("R");
+        lock (log_str) log_str.Add("R");
         try
         {
             
@@ -274,26 +274,26 @@ internal class ScaleSearchList
                     int vall = t1.tcp.GetStream().EndRead(ar);
                     if (vall > 0)
                     {
-                        log_str.Add(String.Format("{0},{1}",t1.ip.ToString(),"Begin Decode"));
+                        lock (log_str) log_str.Add(String.Format("{0},{1}",t1.ip.ToString(),"Begin Decode"));
                         if (DecodeIP(t1))
                         {
-                            log_str.Add(String.Format("{0},{1},Command=0x{2:x},Ansver=0x{3:x}", t1.ip.ToString(), "Decode ok", t1.LastCommand,t1.LastAnsver));
+                            lock (log_str) log_str.Add(String.Format("{0},{1},Command=0x{2:x},Ansver=0x{3:x}", t1.ip.ToString(), "Decode ok", t1.LastCommand,t1.LastAnsver));
                         }
                         
                         #region protokol 100
                         switch (t1.LastCommand)
                         {
                             case 0:
-                                log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Dicsonnect"));
+                                lock (log_str) log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Dicsonnect"));
                                 break;
                             case 0x90:
                                 t1.LastCommand = 0;
-                                log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "BeginSend 0x00"));
+                                lock (log_str) log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "BeginSend 0x00"));
                                 t1.tcp.GetStream().BeginWrite(command00, 0, command00.Length, Send_Callback, t1);
                                 break;
                             case 0xA0:
                                 t1.LastCommand = 0x90;
-                                log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "BeginSend 0x90"));
+                                lock (log_str) log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "BeginSend 0x90"));
                                 t1.tcp.GetStream().BeginWrite(command90, 0, command90.Length, Send_Callback, t1);
                                 break;
                         }
@@ -302,17 +302,17 @@ internal class ScaleSearchList
                 }
                 else
                 {
-                    log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Dicsonnect no read error"));
+                    lock (log_str) log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Dicsonnect no read error"));
                 }
             }
             else
             {
-                log_str.Add("Error = 3");
+                lock (log_str) log_str.Add("Error = 3");
             }
         }
         catch (Exception e)
         {
-            log_str.Add("Error = 2");
+            lock (log_str) log_str.Add("Error = 2");
         }
     }
     #endregion private void Receive_Callback(IAsyncResult ar)
@@ -343,14 +343,14 @@ internal class ScaleSearchList
                         Cnt = 14;
                         break;
                 }
-                log_str.Add(String.Format("{0},{1},Command=0x{2:x},ReadLen={3}", t1.ip.ToString(), "BeginReceave", t1.LastCommand,Cnt));
+                lock (log_str) log_str.Add(String.Format("{0},{1},Command=0x{2:x},ReadLen={3}", t1.ip.ToString(), "BeginReceave", t1.LastCommand,Cnt));
                 t1.tcp.GetStream().ReadTimeout = 500;
                 t1.tcp.GetStream().BeginRead(t1.buff, 0, Cnt, Receive_Callback, t1);
             }
         }
         catch (Exception e)
         {
-            log_str.Add("Error = 4");
+            lock (log_str) log_str.Add("Error = 4");
         }
     }
 
@@ -378,9 +378,9 @@ internal class ScaleSearchList
                     {
                         ip_datalist.Add(t1);
                     }
-                    log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Connect, BeginSend 0xa0"));
+                    lock (log_str) log_str.Add(String.Format("{0},{1}", t1.ip.ToString(), "Connect, BeginSend 0xa0"));
                     t1.tcp.GetStream().BeginWrite(commandA0, 0, commandA0.Length, Send_Callback, t1);
-                    logIP_str.Add("Connect  OK: " + t1.ip.ToString());
+                    lock (logIP_str) logIP_str.Add("Connect  OK: " + t1.ip.ToString());
                 }
                 else
                 {
@@ -390,7 +390,7 @@ internal class ScaleSearchList
         }
         catch (Exception e)
         {
-            log_str.Add("Error = 5");
+            lock (log_str) log_str.Add("Error = 5");
         }
     }
     #endregion private void ConnectCallback(IAsyncResult ar)
@@ -415,9 +415,12 @@ internal class ScaleSearchList
       
         GetListIP(IsIP, IsCOM, IsAdapter);
             
-        for (int i = 0; i < ip_datalist.Count; i++)
+        lock (ip_datalist)
         {
-            sl.Add(ip_datalist[i].mScaleData);
+            for (int i = 0; i < ip_datalist.Count; i++)
+            {
+                sl.Add(ip_datalist[i].mScaleData);
+            }
         }
 
 
@@ -500,7 +503,7 @@ internal class ScaleSearchList
                 bool Complette = true;
                 foreach (Thread thrl in tlist)
                 {
-                    if (thrl.ThreadState == ThreadState.Running)
+                    if (thrl.IsAlive)
                         Complette = false;
                 }
                 uk = Complette;
@@ -513,20 +516,23 @@ internal class ScaleSearchList
             // while the results keep only the ScaleData.
             if (IsIP)
             {
-                for (int i = 0; i < ip_datalist.Count; i++)
+                lock (ip_datalist)
                 {
-                    // Closing before LocalEndPoint is read can throw, and the empty catch keeps
-                    // the loop going over the remaining entries.
-                    try
+                    for (int i = 0; i < ip_datalist.Count; i++)
                     {
-                        if (ip_datalist[i].tcp.Connected)
+                        // LocalEndPoint is read before closing. Every entry is closed, connected or
+                        // not, and the empty catch keeps the loop going over the remaining entries.
+                        try
                         {
+                            if (ip_datalist[i].tcp.Connected)
+                            {
+                                lock (log_str) log_str.Add(String.Format("{0},{1}", ip_datalist[i].tcp.Client.LocalEndPoint.ToString(), "Dicsonnect"));
+                            }
                             ip_datalist[i].tcp.Close();
-                            log_str.Add(String.Format("{0},{1}", ip_datalist[i].tcp.Client.LocalEndPoint.ToString(), "Dicsonnect"));
                         }
-                    }
-                    catch
-                    {
+                        catch
+                        {
+                        }
                     }
                 }
             }
@@ -569,7 +575,7 @@ internal class ScaleSearchList
                 // Records which of the two line speeds this entry was probed at.
                 t1.mScaleData.Is57600 = boude == 57600 ? true : false;
                 ip_datalist.Add(t1);
-                log_str.Add(String.Format("{0}:{1},Send 00", comport, boude));
+                lock (log_str) log_str.Add(String.Format("{0}:{1},Send 00", comport, boude));
             }
             System.Threading.Thread.Sleep(100);
             #region 00
@@ -587,7 +593,7 @@ internal class ScaleSearchList
             {
                 sp.Read(t1.buff, 0, Cnt);
             }
-            catch (TimeoutException)
+            catch
             {
                 sp.Close();
                 return false;
@@ -638,7 +644,7 @@ internal class ScaleSearchList
         {
             byte[] ip_int = ipl[i].GetAddressBytes();
             byte[] id_p = new byte[4] { ip_int[0], ip_int[1], ip_int[2], ip_int[3] };
-            for (int j = 1; j < 254; j++)
+            for (int j = 1; j < 255; j++)
             {
                 try
                 {
@@ -652,7 +658,7 @@ internal class ScaleSearchList
                     // Asynchronous with a 3 s timeout, so all pings are in flight together and
                     // this loop returns quickly.
                     pingSender.SendAsync(cur_ip, 3000, buffer, options, t1);
-                    logIP_str.Add("Ping: " + cur_ip.ToString());
+                    lock (logIP_str) logIP_str.Add("Ping: " + cur_ip.ToString());
                 }
                 catch
                 {
@@ -695,7 +701,7 @@ internal class ScaleSearchList
                     UdpState UDPstate = new UdpState();
                     UDPstate.e = endP;
                     UDPstate.u = udp;
-                    logIP_str.Add("START UDP!!!!!");
+                    lock (logIP_str) logIP_str.Add("START UDP!!!!!");
 
                     // 100 receives at 20 ms intervals give a listening window of about 2 s before
                     // the client is closed.
@@ -708,6 +714,7 @@ internal class ScaleSearchList
                 }
                 catch
                 {
+                    if (udp != null) udp.Close();
                 }
             }
         }

@@ -99,6 +99,7 @@ namespace ScalesTerminal.Tests
             using (Device _d = new Device(0))
             {
                 Assert.True(_d.Scale.ReadSettings(false));
+                Assert.True(_d.Scale.ReadSettings(true));
                 Assert.Equal("IP: 192.0.2.1; Mask: 255.255.255.0; Gate: 192.0.2.254; Port:5001; Текущий IP: 192.0.2.1; MAC: 00:1a:2b:3c:4d:5e; Статус: Подключено к сети",
                     _d.Scale.GetEthernetSettings().GetParametrString("; "));
                 Assert.Equal("SSID: ,Key,IP: 0.0.0.0,Mask: 0.0.0.0,Gate: 0.0.0.0,Port:5001,Текущий IP: 0.0.0.0,MAC: 00:00:00:00:00:00,Статус: Не работает",

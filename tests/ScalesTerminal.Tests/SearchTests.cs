@@ -1,3 +1,7 @@
+using System;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Reflection;
 using ScalesSyrifen;
 using TerminalStandIn;
 using Xunit;
@@ -18,6 +22,22 @@ namespace ScalesTerminal.Tests
                 Assert.Empty(_search.GetScales(true));
                 Assert.Empty(_search.GetScales(5002, false, false, false));
             }
+        }
+
+        [Fact]
+        public void PingCallbackPassesOverAFailedPing()
+        {
+            ScaleSearchList _search = new ScaleSearchList();
+            MethodInfo _complete = typeof(ScaleSearchList).GetMethod("pingSender_Complete", BindingFlags.Instance | BindingFlags.NonPublic);
+            object _state = Activator.CreateInstance(typeof(ScaleSearchList).GetNestedType("IPp", BindingFlags.NonPublic),
+                IPAddress.Parse("192.0.2.5"), IPAddress.Parse("192.0.2.1"), 0);
+            ConstructorInfo _args = typeof(PingCompletedEventArgs).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0];
+            // Mono's arguments are error, cancelled, state and reply: a cancelled ping, a failed one,
+            // and one that could not be sent, which Mono reports with neither error nor reply.
+            foreach (object[] _ping in new[] { new object[] { null, true, _state, null }, new object[] { new PingException("x"), false, _state, null },
+                new object[] { null, false, _state, null } })
+                _complete.Invoke(_search, new object[] { new Ping(), _args.Invoke(_ping) });
+            Assert.Empty(_search.logIP_str);
         }
 
         [Fact]
