@@ -261,7 +261,8 @@ namespace ScalesSyrifen
             mTCP_Port.SendTimeout = 800;
             mTCP_Port.NoDelay = true;
             mTCP_Port.BeginConnect(addr, port, null, null);
-            // The connect is polled 20 times at 50 ms, about 1 s, before giving up with 1.
+            // The connect is polled 20 times at 50 ms, about 1 s, before giving up with 1. The
+            // client is then closed, so a connect that completes later leaves no open link.
             for (i = 0; i < 20; i++)
             {
                 if (mTCP_Port.Connected)
@@ -271,6 +272,7 @@ namespace ScalesSyrifen
                 }
                 Thread.Sleep(50);
             }
+            mTCP_Port.Close();
             return 1;
         }
 
@@ -427,15 +429,11 @@ namespace ScalesSyrifen
                 // Обработка данных
                 int val = DecodeData(IPReceiveBuffer, rec_length);
                 // Ответ принят или получена ошибка устройства
-                if ((val == 0) ||
-                    (val == 108) ||
-                    (val == 109) ||
-                    ((val > 200) && (val < 299))
-                    )
+                if ((val == 0) || (val > 100))
                 {
-                    // Only 0 and device-error codes 108, 109 and 201 to 298 release the sender.
-                    // Any other result leaves the flag false, and the sender returns 2 after its
-                    // wait.
+                    // As on the serial port, only 0 and a device error above 100 release the
+                    // sender. Any other result leaves the flag false, and the sender returns 2
+                    // after its wait.
                     InDataReady = true;
                 }
             }
@@ -482,10 +480,12 @@ namespace ScalesSyrifen
             for (i = 0; i < 30; i++)
             {
                 if (InDataReady) {
+                    udp.Close();
                     return ErrorCode;
                 }
                 Thread.Sleep(50);
             }
+            udp.Close();
             return 2;
         }
 
@@ -518,11 +518,7 @@ namespace ScalesSyrifen
             {
                 Byte[] receiveBytes = u.EndReceive(ar, ref e);
                 i = DecodeData(receiveBytes, receiveBytes.Length);
-                if ((i == 0) ||
-                    (i == 108) ||
-                    (i == 109) ||
-                    ((i > 200) && (i < 299))
-                    )
+                if ((i == 0) || (i > 100))
                 {
                     // The same codes as in the TCP callback release the waiting caller.
                     InDataReady = true;
@@ -568,30 +564,34 @@ namespace ScalesSyrifen
             catch { return; } // Сокет закрыли, не разрешаем коннекта.
 
             // Each reply is decoded into the shared ScaleMain_Par and mConnection fields. The list
-            // entry has to be built right after decoding, before the next reply overwrites them.
-            ErrorCode = DecodeData(receiveBytes, receiveBytes.Length);
+            // entry has to be built right after decoding, before the next reply overwrites them, so
+            // the replies, which arrive on pool threads, are taken one at a time.
+            lock (mScalesUdpList)
+            {
+                ErrorCode = DecodeData(receiveBytes, receiveBytes.Length);
 
-            ScalesUdpList sp = new ScalesUdpList();
+                ScalesUdpList sp = new ScalesUdpList();
 
-            if (ErrorCode==0)
-            {                
-                sp.SN = ScaleMain_Par.SerialID.ToString();
-                // The port is the one the broadcast was sent to, not one reported by the terminal.
-                sp.IP = receivEndPoint.Address.ToString() + ":" + ETH_Par.Ethernet_Port.ToString();
+                if (ErrorCode==0)
+                {                
+                    sp.SN = ScaleMain_Par.SerialID.ToString();
+                    // The port is the one the broadcast was sent to, not one reported by the terminal.
+                    sp.IP = receivEndPoint.Address.ToString() + ":" + ETH_Par.Ethernet_Port.ToString();
 
-                SearchList = SearchList + sp.IP +"\r\n";
+                    SearchList = SearchList + sp.IP +"\r\n";
 
-                SearchCount++;
+                    SearchCount++;
 
-                sp._Interface = mConnection.ActiveInterface;
+                    sp._Interface = mConnection.ActiveInterface;
+                    mScalesUdpList.Add(sp);
+                    return;
+                }
+                // Failed replies are still listed, with "ERR" and the code in SN and the bare address
+                // without a port. They are not counted in SearchCount or added to SearchList.
+                sp.SN = "ERR " + ErrorCode.ToString(); ;
+                sp.IP = receivEndPoint.Address.ToString(); // Error 
                 mScalesUdpList.Add(sp);
-                return;
             }
-            // Failed replies are still listed, with "ERR" and the code in SN and the bare address
-            // without a port. They are not counted in SearchCount or added to SearchList.
-            sp.SN = "ERR " + ErrorCode.ToString(); ;
-            sp.IP = receivEndPoint.Address.ToString(); // Error 
-            mScalesUdpList.Add(sp);
 
         }
 
@@ -645,7 +645,10 @@ namespace ScalesSyrifen
 
                     udp.Close();
                 }
-                catch { }
+                catch
+                {
+                    if (udp != null) udp.Close();
+                }
             }
             return 0;
         }

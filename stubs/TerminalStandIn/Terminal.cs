@@ -26,7 +26,7 @@ namespace TerminalStandIn
         const byte SET_DIAP = 96, SET_ENTR_CALIBRATE = 99, SET_CALIBRATE = 100, SET_CALIBRATE_ANGLE = 104;
         const byte GET_ANGLE = 105, ACK_ANGL = 106, GET_LEVEL = 107, ACK_LEVEL = 108;
         const byte ACK_CALIBRATE_ANGLE = 109, SET_ZERO = 114, GET_BASE_PARAM = 117, ACK_BASE_PARAM = 118;
-        const byte TCP_ACK_WEIGHT = 16, TCP_ACK_TARE = 17, TCP_ACK_SET_TARE = 18, TCP_ACK_SERIAL = 80;
+        const byte TCP_ACK_WEIGHT = 16, TCP_ACK_TARE = 17, TCP_ACK_SET_TARE = 18, TCP_NACK_TARE = 21, TCP_ACK_SERIAL = 80;
         const byte TCP_ACK_WORK_MODE = 81, TCP_GET_SERIAL = 144, TCP_SET_WORK_MODE = 145;
         const byte TCP_GET_WEIGHT = 160, TCP_GET_TARE = 161, SET_TARE = 163, TCP_NACK = 240;
 
@@ -258,7 +258,7 @@ namespace TerminalStandIn
                     return Reply(TCP_ACK_SET);
                 case SET_TARE:
                     int _tare = BitConverter.ToInt32(_data, 0);
-                    if (_tare < 0 || _tare > TareLimit) return Reply(TCP_ERROR, ErrRange);
+                    if (_tare < 0 || _tare > TareLimit) return Reply(TCP_NACK_TARE);
                     mTare = _tare;
                     return Reply(TCP_ACK_SET_TARE);
                 case SET_ENTR_CALIBRATE:

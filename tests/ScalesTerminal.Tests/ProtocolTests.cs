@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using ScalesSyrifen;
 using TerminalStandIn;
 using Xunit;
@@ -76,6 +79,32 @@ namespace ScalesTerminal.Tests
         }
 
         [Fact]
+        public void AConnectPastItsSecondIsDroppedAndTheNextOpenConnects()
+        {
+            // A listener whose queue holds one waiting connection holds back the next connect
+            // beyond OpenConnection's wait, until the first is taken.
+            TcpListener _listener = new TcpListener(IPAddress.Loopback, Ui.Port + 2);
+            _listener.Start(0);
+            try
+            {
+                using (TcpClient _first = new TcpClient())
+                using (ScalesSyrifenLocal _link = new ScalesSyrifenLocal("127.0.0.1:" + (Ui.Port + 2)))
+                {
+                    _first.Connect(IPAddress.Loopback, Ui.Port + 2);
+                    Assert.Equal(1, _link.OpenConnection());
+                    _listener.AcceptTcpClient().Close();
+                    // Past the connect's retry, a connect left pending would be through.
+                    Thread.Sleep(3000);
+                    Assert.Equal(0, _link.OpenConnection());
+                }
+            }
+            finally
+            {
+                _listener.Stop();
+            }
+        }
+
+        [Fact]
         public void GetScalesListFindsTheTerminalByBroadcast()
         {
             Ui.InNamespace();
@@ -95,7 +124,7 @@ namespace ScalesTerminal.Tests
             using (Terminal _terminal = new Terminal(Ui.Port, 0))
             using (ScalesSyrifenLocal _link = Ui.Open())
             {
-                Assert.Equal(100 + Terminal.ErrRange, _link.WriteTare(20000));
+                Assert.Equal(100 + 21, _link.WriteTare(20000));
                 Assert.Equal(100 + Terminal.ErrRefused, _link.EnterCalibrate(1));
 
                 _link.ETH_Par = new EthernetParam { Ethernet_IP = "1.2.3", Ethernet_Mask = "255.255.255.0", Ethernet_Gate = "1.2.3.4", Ethernet_Port = 5001 };

@@ -64,7 +64,7 @@ namespace ScalesTerminal.Tests
             {
                 Assert.Equal(0, _d.Scale.SetTare(300));
                 Assert.True(Ui.Wait(() => _d.Scale.GetWegth() == "0,950" && _d.Scale.GetTare() == "0,300" && _d.Scale.GetNet()));
-                Assert.Equal(100 + Terminal.ErrRange, _d.Scale.SetTare(20000));
+                Assert.Equal(100 + 21, _d.Scale.SetTare(20000));
                 Assert.Equal("0,300", _d.Scale.GetTare());
             }
         }
