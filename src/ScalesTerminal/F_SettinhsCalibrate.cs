@@ -361,8 +361,8 @@ namespace ScalesTerminal
                 {
                     resStr += " г";
                 }
-                resStr = resStr.Replace("-", "- ");
             }
+            resStr = resStr.Replace("-", "- ");
 
             return resStr;
         }
@@ -674,10 +674,11 @@ namespace ScalesTerminal
             if (tTareValue.Text == "") tTareValue.Text = "0.0";
 
             double tareValue;
-            if (Double.TryParse(tTareValue.Text.Replace('.', ','), out tareValue))
+            if (Double.TryParse(tTareValue.Text.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out tareValue))
             {
-                // Converts kilograms to whole grams by truncation. Example: 1.2345 becomes 1234.
-                int newTare = (int)(tareValue * 1000.0);
+                // Converts kilograms to whole grams by truncation, as TareData does. Example:
+                // 1.2345 becomes 1234.
+                int newTare = (int)Math.Round(tareValue * 1000.0, 6);
                 
                 int maxTare;
                 // The limit is the largest integer in the T parameter, in kilograms. If it does
@@ -694,7 +695,7 @@ namespace ScalesTerminal
                     mParent.mScale.GetdTare();
                 }
 
-                if (SetTare((int)(tareValue * 1000.0)) != 0)
+                if (SetTare(newTare) != 0)
                 {
                     ShowError("Ошибка установки тары");
                     return;
@@ -725,9 +726,9 @@ namespace ScalesTerminal
             if (currentRow == (dGrid.Rows.Count - 1)) return;
 
             double dTare;
-            if (Double.TryParse(dGrid.Rows[currentRow].Cells[0].Value.ToString().Replace('.', ','), out dTare))
+            if (Double.TryParse(dGrid.Rows[currentRow].Cells[0].Value.ToString().Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out dTare))
             {
-                int newTare = (int)(dTare * 1000.0);
+                int newTare = (int)Math.Round(dTare * 1000.0, 6);
 
                 int maxTare;
                 if (Int32.TryParse(GetParametr(iParam.T, false), out maxTare))

@@ -216,10 +216,10 @@ namespace ScalesTerminal
         /// <returns>Выбранное пользователем направление</returns>
         public static DialogResult ShowErrorDialog(string _message)
         {
-            ErrorShow mForm = new ErrorShow(_message);
             // The call is modal and blocks until the error form closes. It returns that form's
             // DialogResult.
-            return mForm.ShowDialog();
+            using (ErrorShow mForm = new ErrorShow(_message))
+                return mForm.ShowDialog();
         }
     }
 }

@@ -158,13 +158,13 @@ namespace ScalesTerminal
                 _mass = _form.Mass;
             }
             double _kg;
-            if (!Double.TryParse(_mass.Replace('.', ','), out _kg))
+            if (!Double.TryParse(_mass.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out _kg))
             {
                 Errors.ShowErrorDialog("Ошибка ввода массы груза.");
                 return;
             }
             // Kilograms to whole grams by truncation, as the tare.
-            if (mScale.SetCalibrate((int)(_kg * 1000.0)))
+            if (mScale.SetCalibrate((int)Math.Round(_kg * 1000.0, 6)))
                 Errors.ShowErrorDialog("Юстировка выполнена.");
             else
                 Errors.ShowErrorDialog(String.Format("Ошибка юстировки, код {0}.", mScale.GetErrorCode()));

@@ -21,12 +21,14 @@ namespace ScalesTerminal
         {
             double _d = 0.0;
            
-            if (!Double.TryParse(_val.Replace('.', ','), out _d))
+            // Either separator is the decimal one, whatever the culture.
+            if (!Double.TryParse(_val.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out _d))
             {
                 return null;
             }
-            // Kilograms to grams, truncated: "0,7505" gives 750.
-            TareData _t = new TareData((int)(_d*1000F), _name);
+            // Kilograms to grams, truncated: "0,7505" gives 750. The product is first rounded to
+            // 6 places, so "1,005" (1004.9999999999999) gives 1005.
+            TareData _t = new TareData((int)Math.Round(_d*1000F, 6), _name);
             
             return _t;
         }

@@ -128,7 +128,7 @@ namespace ScalesTerminal.Tests
                 });
                 Ui.Click(_form, "bSettings");
                 Assert.True(_visible);
-                Assert.Equal(new[] { "30 кг", "0,04 кг", "5\\10 г", "0 -  15 кг", "123456", "1.03", "5A3C" }, _shown);
+                Assert.Equal(new[] { "30 кг", "0,04 кг", "5\\10 г", "0 - 15 кг", "123456", "1.03", "5A3C" }, _shown);
             });
         }
 

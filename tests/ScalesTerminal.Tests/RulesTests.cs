@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using ScalesSyrifen;
 using Xunit;
 
@@ -50,7 +52,20 @@ namespace ScalesTerminal.Tests
         {
             Assert.Equal(750, TareData.GetNewTareData("0,7505", "a").TareValue);
             Assert.Equal(1500, TareData.GetNewTareData("1.5", "b").TareValue);
+            Assert.Equal(1005, TareData.GetNewTareData("1,005", "d").TareValue);
             Assert.Null(TareData.GetNewTareData("x", "c"));
+
+            // Under a culture whose separator is a dot, a comma still separates the decimals.
+            CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            try
+            {
+                Assert.Equal(1500, TareData.GetNewTareData("1,5", "e").TareValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = _culture;
+            }
         }
 
         [Fact]
