@@ -673,12 +673,11 @@ namespace ScalesTerminal
             // An empty box is treated as a zero tare.
             if (tTareValue.Text == "") tTareValue.Text = "0.0";
 
-            double tareValue;
-            if (Double.TryParse(tTareValue.Text.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out tareValue))
+            TareData tareValue = TareData.GetNewTareData(tTareValue.Text, "");
+            if (tareValue != null)
             {
-                // Converts kilograms to whole grams by truncation, as TareData does. Example:
-                // 1.2345 becomes 1234.
-                int newTare = (int)Math.Round(tareValue * 1000.0, 6);
+                // Kilograms in whole grams, truncated by TareData. Example: 1.2345 becomes 1234.
+                int newTare = tareValue.TareValue;
                 
                 int maxTare;
                 // The limit is the largest integer in the T parameter, in kilograms. If it does
@@ -725,10 +724,10 @@ namespace ScalesTerminal
             int currentRow = dGrid.CurrentRow.Index;
             if (currentRow == (dGrid.Rows.Count - 1)) return;
 
-            double dTare;
-            if (Double.TryParse(dGrid.Rows[currentRow].Cells[0].Value.ToString().Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out dTare))
+            TareData dTare = TareData.GetNewTareData(dGrid.Rows[currentRow].Cells[0].Value.ToString(), "");
+            if (dTare != null)
             {
-                int newTare = (int)Math.Round(dTare * 1000.0, 6);
+                int newTare = dTare.TareValue;
 
                 int maxTare;
                 if (Int32.TryParse(GetParametr(iParam.T, false), out maxTare))

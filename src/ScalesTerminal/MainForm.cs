@@ -157,14 +157,14 @@ namespace ScalesTerminal
                 _form.ShowDialog();
                 _mass = _form.Mass;
             }
-            double _kg;
-            if (!Double.TryParse(_mass.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out _kg))
+            // Kilograms to whole grams by truncation, as the tare.
+            TareData _grams = TareData.GetNewTareData(_mass, "");
+            if (_grams == null)
             {
                 Errors.ShowErrorDialog("Ошибка ввода массы груза.");
                 return;
             }
-            // Kilograms to whole grams by truncation, as the tare.
-            if (mScale.SetCalibrate((int)Math.Round(_kg * 1000.0, 6)))
+            if (mScale.SetCalibrate(_grams.TareValue))
                 Errors.ShowErrorDialog("Юстировка выполнена.");
             else
                 Errors.ShowErrorDialog(String.Format("Ошибка юстировки, код {0}.", mScale.GetErrorCode()));
