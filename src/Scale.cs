@@ -9,12 +9,12 @@ public enum iParam { Max, Min, e, T, Fix, PO_Ver, PO_KS, CalCode }
 
 public class Scale
 {
-    Scale.Info mInfo = new Scale.Info();
-    Scale.Weigth mWeigth = new Scale.Weigth();
+    Info mInfo = new Info();
+    Weigth mWeigth = new Weigth();
 
     public List<Dev_info> Scale_IDs = new List<Dev_info>();
 
-    private Scale._command_flags Flags = new Scale._command_flags();
+    private _command_flags Flags = new _command_flags();
     private Thread ThreadReadScaleProcess;
     private EthernetParam mEthParam = new EthernetParam();
     private WifiParam mWifiParam = new WifiParam();
@@ -26,15 +26,14 @@ public class Scale
     {
         using (ScalesSyrifenLocal scalesSyrifenLocal = new ScalesSyrifenLocal(connect, baude))
         {
-            int num = 0;
+            int error125Count = 0;
             while (true)
             {
                 try
                 {
                     if (scalesSyrifenLocal.OpenConnection() != 0)
                     {
-                        Scale.Weigth obj;
-                        lock (obj = mWeigth)
+                        lock (mWeigth)
                             mWeigth.Error = 1;
                         // Error 1 marks a failed open. Together with the pause at the end of the
                         // try, attempts are about two seconds apart.
@@ -45,60 +44,58 @@ public class Scale
                         scalesSyrifenLocal.Reset();
                         // All three reads run even after one fails. Any failure closes the
                         // connection, and the outer loop retries after the pause.
-                        bool flag = true;
+                        bool isInfoRead = true;
                         if (scalesSyrifenLocal.ReadScaleInfo() != 0)
                         {
-                            flag = false;
+                            isInfoRead = false;
                         }
                         if (scalesSyrifenLocal.ReadScaleSystemInfo() != 0)
                         {
-                            flag = false;
+                            isInfoRead = false;
                         }
                         if (scalesSyrifenLocal.ReadScaleParameters() != 0)
                         {
-                            flag = false;
+                            isInfoRead = false;
                         }
-                        if (!flag)
+                        if (!isInfoRead)
                         {
                             scalesSyrifenLocal.CloseConnection();
                         }
                         else
                         {
                             mWeigth.Reset();
-                            int num3 = scalesSyrifenLocal.ReadSyrifen();
+                            int readResult = scalesSyrifenLocal.ReadSyrifen();
                             // A non-zero code below 100, or 125, counts as a link failure and
                             // closes the connection. Codes of 100 and above other than 125 fall
                             // through, and the session continues. The first two 125 codes in a row
-                            // are reported as 123, and only the third is shown as 125. num goes
-                            // back to 0 only on another failure code below 100, not on a
-                            // successful read.
-                            if ((num3 < 100 || num3 == 125) && num3 != 0)
+                            // are reported as 123, and only the third is shown as 125.
+                            // error125Count goes back to 0 only on another failure code below
+                            // 100, not on a successful read.
+                            if ((readResult < 100 || readResult == 125) && readResult != 0)
                             {
-                                Scale.Weigth obj;
-                                lock (obj = mWeigth)
+                                lock (mWeigth)
                                 {
-                                    if (num3 == 125)
+                                    if (readResult == 125)
                                     {
-                                        if (num < 2)
+                                        if (error125Count < 2)
                                         {
-                                            num3 = 123;
-                                            num++;
+                                            readResult = 123;
+                                            error125Count++;
                                         }
                                     }
                                     else
                                     {
-                                        num = 0;
+                                        error125Count = 0;
                                     }
-                                    mWeigth.Error = num3;
+                                    mWeigth.Error = readResult;
                                 }
                                 scalesSyrifenLocal.CloseConnection();
                             }
                             else
                             {
-                                Scale.Weigth obj2;
-                                lock (obj2 = mWeigth)
+                                lock (mWeigth)
                                 {
-                                    if (num3 == 0)
+                                    if (readResult == 0)
                                     {
                                         // Version 3 and up carry tare in the weight reply and use
                                         // a different Division code table. See SetWeigthTare.
@@ -134,22 +131,19 @@ public class Scale
                                 }
                                 else
                                 {
-                                    int result;
                                     if (scalesSyrifenLocal.ReadSerialIDs() == 0)
                                     {
                                         // Takes the list object held by the connection, which
                                         // replaces the previous list.
                                         Scale_IDs = scalesSyrifenLocal.Scale_IDs;
-                                        Scale.Info obj3;
-                                        lock (obj3 = mInfo)
+                                        lock (mInfo)
                                             mInfo.UpdateTypeDLC(Scale_IDs);
                                     }
                                     if (scalesSyrifenLocal.mConnection.P100Version > 2)
                                     {
-                                        result = scalesSyrifenLocal.ReadBaseParameters();
+                                        scalesSyrifenLocal.ReadBaseParameters();
                                     }
-                                    Scale.Info obj4;
-                                    lock (obj4 = mInfo)
+                                    lock (mInfo)
                                         mInfo.UpdateParametersFromScale(scalesSyrifenLocal);
                                     isError = false;
                                     while (!isError)
@@ -169,8 +163,7 @@ public class Scale
                                             res = scalesSyrifenLocal.ReadSyrifen();
                                             if (res == 0)
                                             {
-                                                Scale.Weigth obj555;
-                                                lock (obj555 = mWeigth)
+                                                lock (mWeigth)
                                                 {
                                                     if (scalesSyrifenLocal.mConnection.P100Version > 2)
                                                         mWeigth.SetWeigthTare(scalesSyrifenLocal);
@@ -181,9 +174,7 @@ public class Scale
                                             }
                                             else 
                                             {
-                                                Scale.Weigth obj555;
-
-                                                lock (obj555 = mWeigth)
+                                                lock (mWeigth)
                                                     mWeigth.Error = res; 
 
                                                 // Codes below 100 end the inner loop and force a
@@ -202,8 +193,7 @@ public class Scale
                                                 res = scalesSyrifenLocal.ReadTare();
                                                 if (res == 0)
                                                 {
-                                                    Scale.Weigth obj777;
-                                                    lock (obj777 = mWeigth)
+                                                    lock (mWeigth)
                                                     {
                                                         mWeigth.SetTare(scalesSyrifenLocal);
                                                     }
@@ -215,8 +205,7 @@ public class Scale
                                             // The WriteZero result is not passed back, because
                                             // SetZero does not wait for it.
                                             res = scalesSyrifenLocal.WriteZero();
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._set_zero = false;
                                                 Flags._error = false;
@@ -226,8 +215,7 @@ public class Scale
                                         if (Flags._set_tare)
                                         {
                                             res = scalesSyrifenLocal.WriteTare(Flags._value_tare);
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._set_tare = false;
                                                 if (res == 0)
@@ -244,8 +232,7 @@ public class Scale
                                         }
                                         if (Flags._get_param)
                                         {
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._get_param = false;
                                             }
@@ -257,8 +244,7 @@ public class Scale
                                             {
                                                 if ((res = scalesSyrifenLocal.ReadBaseParameters()) == 0)
                                                 {
-                                                    Scale.Info obj3;
-                                                    lock (obj3 = mInfo)
+                                                    lock (mInfo)
                                                         mInfo.UpdateParametersFromScale(scalesSyrifenLocal);
                                                     Flags._error = false;
                                                     Flags.SetBusy();
@@ -273,18 +259,15 @@ public class Scale
                                         }
                                         if (Flags._get_level)
                                         {
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._get_level = false;
                                             }
                                             if (scalesSyrifenLocal.Read4DLevel(Flags._value_level) == 0)
                                             {
-                                                Scale.Info obj3;
-                                                lock (obj3 = mInfo)
+                                                lock (mInfo)
                                                     mInfo.Level4D = scalesSyrifenLocal.Level_4D;
-                                                Scale._command_flags obj5;
-                                                lock (obj5 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = false;
                                                     Flags.SetBusy();
@@ -292,8 +275,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj6;
-                                                lock (obj6 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = true;
                                                     Flags.SetBusy();
@@ -302,18 +284,15 @@ public class Scale
                                         }
                                         if (Flags._set_angle_calibrate)
                                         {
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._set_angle_calibrate = false;
                                             }
                                             if (scalesSyrifenLocal.Write4DCalibrateAngle() == 0)
                                             {
-                                                Scale.Info obj3;
-                                                lock (obj3 = mInfo)
+                                                lock (mInfo)
                                                     mInfo.LastCalibrate4DAngle = scalesSyrifenLocal.LastCalibrateAngle;
-                                                Scale._command_flags obj5;
-                                                lock (obj5 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = false;
                                                     Flags.SetBusy();
@@ -321,8 +300,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj6;
-                                                lock (obj6 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = true;
                                                     Flags.SetBusy();
@@ -334,8 +312,7 @@ public class Scale
                                             res = scalesSyrifenLocal.WriteScaleName(Flags._value_name);
                                             if (res == 0)
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_name = false;
                                                     Flags._error = false;
@@ -344,8 +321,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj10;
-                                                lock (obj10 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_name = false;
                                                     Flags._error = true;
@@ -358,16 +334,14 @@ public class Scale
                                             Thread.Sleep(50);
                                             if (scalesSyrifenLocal.ReadScaleParameters() != 0)
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = true;
                                                 }
                                             }
                                             else
                                             {
-                                                Scale.Info obj3;
-                                                lock (obj3 = mInfo)
+                                                lock (mInfo)
                                                 {
                                                     mInfo.Name = scalesSyrifenLocal.ScaleMain_Par.Name;
                                                 }
@@ -379,8 +353,7 @@ public class Scale
                                             res = scalesSyrifenLocal.WriteCalibrate(Flags._value_calibrate);
                                             if (res == 0)
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_calibrate = false;
                                                     Flags._error = false;
@@ -394,8 +367,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_calibrate = false;
                                                     Flags._error = true;
@@ -409,8 +381,7 @@ public class Scale
                                             res = scalesSyrifenLocal.EnterCalibrate(Flags._value_calibrate);
                                             if (res == 0)
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_enter_calibrate = false;
                                                     Flags._error = false;
@@ -419,8 +390,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj11;
-                                                lock (obj11 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_enter_calibrate = false;
                                                     Flags._error = true;
@@ -434,8 +404,7 @@ public class Scale
                                             res = scalesSyrifenLocal.WriteDiap(Convert.ToByte(Flags._value_diap));
                                             if (res == 0)
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_diap = false;
                                                     Flags._error = false;
@@ -448,8 +417,7 @@ public class Scale
                                             }
                                             else
                                             {
-                                                Scale._command_flags obj;
-                                                lock (obj = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._set_diap = false;
                                                     Flags._error = true;
@@ -466,27 +434,23 @@ public class Scale
                                             if (scalesSyrifenLocal.ReadSerialIDs() == 0)
                                             {
                                                 Scale_IDs = scalesSyrifenLocal.Scale_IDs;
-                                                Scale.Info obj3;
-                                                lock (obj3 = mInfo)
+                                                lock (mInfo)
                                                     mInfo.UpdateTypeDLC(Scale_IDs);
                                             }
                                             res |= scalesSyrifenLocal.ReadScaleSystemInfo();
                                             res |= scalesSyrifenLocal.ReadScaleState();
-                                            EthernetParam obj12;
-                                            lock (obj12 = mEthParam)
+                                            lock (mEthParam)
                                             {
                                                 // The settings objects are replaced by those held by
                                                 // the connection, so readers see the new values on
                                                 // their next Get call.
                                                 mEthParam = scalesSyrifenLocal.ETH_Par;
                                             }
-                                            WifiParam obj13;
-                                            lock (obj13 = mWifiParam)
+                                            lock (mWifiParam)
                                             {
                                                 mWifiParam = scalesSyrifenLocal.WiFi_Par;
                                             }
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._get_settings = false;
                                                 Flags._error = res != 0;
@@ -495,17 +459,14 @@ public class Scale
                                         }
                                         if (Flags._get_angle)
                                         {
-                                            Scale._command_flags obj;
-                                            lock (obj = Flags)
+                                            lock (Flags)
                                                 Flags._get_angle = false;
 
                                             if (scalesSyrifenLocal.ReadAngle(Flags._get_angle_value) == 0)
                                             {
-                                                Scale.Info obj3;
-                                                lock (obj3 = mInfo)
+                                                lock (mInfo)
                                                     mInfo.real_DLC_Data = (Real_DLC_Data)scalesSyrifenLocal.RealDLCData.Clone();
-                                                Scale._command_flags obj5;
-                                                lock (obj5 = Flags)
+                                                lock (Flags)
                                                 {
                                                     Flags._error = false;
                                                     Flags.SetBusy();
@@ -515,8 +476,7 @@ public class Scale
                                                     continue;
                                                 }
                                             }
-                                            Scale._command_flags obj6;
-                                            lock (obj6 = Flags)
+                                            lock (Flags)
                                             {
                                                 Flags._error = true;
                                                 Flags.SetBusy();
