@@ -55,7 +55,7 @@ namespace ScalesSyrifen
         private const byte CMD_ACK_WIFI_SSID = 59;
         private const byte CMD_ACK_BASE_PARAM = 118;
         private const byte CMD_ACK_LEVEL = 108;
-        private const byte CMD_ASK_INFO = 1;
+        private const byte CMD_ACK_INFO = 1;
         private const byte CMD_TCP_ACK_SERIAL = 80;
         private const byte CMD_TCP_ACK_WORK_MODE = 81;
         private const byte CMD_TCP_ACK_TARE = 17;
@@ -378,7 +378,7 @@ namespace ScalesSyrifen
                     }
                     // After a timeout, a CMD_GET_INFO request reports 2. Other commands report the
                     // last decode result, which is 8 when nothing arrived.
-                    if (mdata[5] == 0) return 2;
+                    if (mdata[5] == CMD_GET_INFO) return 2;
                     return DecodeData(_indata, rec_length);
                 }
             }
@@ -588,7 +588,7 @@ namespace ScalesSyrifen
                 }
                 // Failed replies are still listed, with "ERR" and the code in SN and the bare address
                 // without a port. They are not counted in SearchCount or added to SearchList.
-                sp.SN = "ERR " + ErrorCode.ToString(); ;
+                sp.SN = "ERR " + ErrorCode.ToString();
                 sp.IP = receivEndPoint.Address.ToString(); // Error 
                 mScalesUdpList.Add(sp);
             }
@@ -713,8 +713,7 @@ namespace ScalesSyrifen
         /// </summary>
         public int Read4DLevel(byte DataRead)
         {
-            byte resp = DataRead;
-            byte[] bresp = new byte[] { resp };
+            byte[] bresp = new byte[] { DataRead };
             return SendData(CMD_GET_LEVEL, bresp);
         }
 
@@ -1053,8 +1052,8 @@ namespace ScalesSyrifen
             // Only the low byte of each value is sent, and the last two bytes are always zero.
             tdata[0] = (byte)ScaleStatus.ScaleState;
             tdata[1] = (byte)ScaleStatus.Keys;
-            tdata[2] = (byte)0;
-            tdata[3] = (byte)0;
+            tdata[2] = 0;
+            tdata[3] = 0;
 
             return SendData(CMD_TCP_SET_STATE, tdata);
         }
@@ -1169,7 +1168,7 @@ namespace ScalesSyrifen
                 eth_mac <<= 8;
                 ch++;
             }
-            ddata[ch] = (byte)0xa5;
+            ddata[ch] = 0xa5;
             return SendData(CMD_USB_SET_SCALE_INFO, ddata);
         }
 
@@ -1305,7 +1304,7 @@ namespace ScalesSyrifen
             DataOut[0] = 0xf8;
             DataOut[1] = 0x55;
             DataOut[2] = 0xce;
-            DataOut[3] = (byte)1;
+            DataOut[3] = 1;
             DataOut[4] = 0x00;
             DataOut[5] = Command;
             // Заполняем контрольную сумму
@@ -1360,12 +1359,12 @@ namespace ScalesSyrifen
                 // TCP NACK Код ошибки
                 case CMD_TCP_NACK_WEIGHT:
                     {
-                        ErrorCode = 20 + 1;
+                        ErrorCode = 21;
                     }
                     break;
                 case CMD_TCP_NACK:
                     {
-                        ErrorCode = 20 + 12;
+                        ErrorCode = 32;
                     }
                     break;
                 // Команда WORK MODE 
@@ -1445,7 +1444,7 @@ namespace ScalesSyrifen
                     }
                     break;
                 // Ответ на CMD_GET_INFO
-                case CMD_ASK_INFO:
+                case CMD_ACK_INFO:
                     {
                         // This reply must be at least 25 bytes, because its fields reach byte 24.
                         if (Length <= 24) return 10;
@@ -1699,13 +1698,13 @@ namespace ScalesSyrifen
                 // Отказ в установке тары
                 case CMD_TCP_NACK_TARE:
                     {
-                        ErrorCode = 100 + 21;
+                        ErrorCode = 100 + CMD_TCP_NACK_TARE;
                     }
                     break;
                 default:
                     // Any reply command not handled above gives 71. Over serial that is not final,
                     // so the caller keeps polling until its cycle count runs out.
-                    ErrorCode = 70 + 1;
+                    ErrorCode = 71;
                     break;
             }
             return ErrorCode;
