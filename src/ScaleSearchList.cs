@@ -34,10 +34,10 @@ internal class ScaleSearchList
         public IPAddress ip = IPAddress.None;
         public IPAddress cur_ip = IPAddress.None;
 
-        public IPp(IPAddress ip1, IPAddress ip2, int _id)
+        public IPp(IPAddress _ip, IPAddress _cur_ip, int _id)
         {
-            ip = ip1;
-            cur_ip = ip2;
+            ip = _ip;
+            cur_ip = _cur_ip;
         }
     }
     #endregion class IPp
@@ -58,10 +58,10 @@ internal class ScaleSearchList
         public int LastAnsver = -1;
         public ScaleData mScaleData;
 
-        public TCPp(IPAddress ip1, int _port, TcpClient ip2)
+        public TCPp(IPAddress _ip, int _port, TcpClient _tcp)
         {
-            ip = ip1;
-            tcp = ip2;
+            ip = _ip;
+            tcp = _tcp;
             
             port = _port;
             // 50 bytes covers the longest read requested, which is 34.
@@ -123,7 +123,7 @@ internal class ScaleSearchList
                 _scale.mScaleData.SN = SerialNum.ToString();
                 // The same byte gives both the flag and the version, so version 0 always means
                 // IsP100 is false.
-                _scale.mScaleData.IsP100 = _scale.buff[15] == 0 ? false : true;
+                _scale.mScaleData.IsP100 = _scale.buff[15] != 0;
                 _scale.mScaleData.Interrface = _scale.buff[22];
                 _scale.mScaleData.Protokol100_Version = _scale.buff[15];
                 return true;
@@ -161,7 +161,7 @@ internal class ScaleSearchList
                 _scale.mScaleData.IDN = string.Format("{0:X2}{1:X2}{2:X2}", _scale.buff[8], _scale.buff[9], _scale.buff[10]);
                 SerialNum = _scale.buff[11] + _scale.buff[12] * 256 + _scale.buff[13] * 65536 + _scale.buff[14] * 16777216;
                 _scale.mScaleData.SN = SerialNum.ToString();
-                _scale.mScaleData.IsP100 = _scale.buff[15] == 0 ? false : true;
+                _scale.mScaleData.IsP100 = _scale.buff[15] != 0;
                 _scale.mScaleData.Interrface = _scale.buff[22];
                 _scale.mScaleData.Protokol100_Version = _scale.buff[15];
                 _scale.mScaleData.Connection = _scale.ComPort;
@@ -204,18 +204,18 @@ internal class ScaleSearchList
         TcpClient mySocket;
         PingReply reply = e.Reply;
         // UserState is the IPp that StartListIP passed to SendAsync.
-        IPAddress u2_ip_p1 = ((IPp)e.UserState).ip;
-        IPAddress u = ((IPp)e.UserState).cur_ip;
-        if ((reply.Status == System.Net.NetworkInformation.IPStatus.Success) && !u.Equals(u2_ip_p1))
+        IPAddress ip = ((IPp)e.UserState).ip;
+        IPAddress cur_ip = ((IPp)e.UserState).cur_ip;
+        if ((reply.Status == System.Net.NetworkInformation.IPStatus.Success) && !cur_ip.Equals(ip))
         {
             mySocket = new TcpClient(AddressFamily.InterNetwork);
             // A scale is then probed on the configured port. ConnectCallback starts the command
             // exchange.
             mySocket.ReceiveTimeout = 1000;
 
-            TCPp t1 = new TCPp(u2_ip_p1, IPPort, mySocket);
-            mySocket.BeginConnect(u2_ip_p1, IPPort, ConnectCallback, t1);
-            string s_str = String.Format("Send Connect: {0},{1},{2},{3}", u2_ip_p1.ToString(), u.ToString(), reply.Address.ToString(), reply.Status.ToString());
+            TCPp t1 = new TCPp(ip, IPPort, mySocket);
+            mySocket.BeginConnect(ip, IPPort, ConnectCallback, t1);
+            string s_str = String.Format("Send Connect: {0},{1},{2},{3}", ip.ToString(), cur_ip.ToString(), reply.Address.ToString(), reply.Status.ToString());
             lock (logIP_str) logIP_str.Add(s_str);
         }
     }
@@ -310,7 +310,7 @@ internal class ScaleSearchList
                 lock (log_str) log_str.Add("Error = 3");
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
             lock (log_str) log_str.Add("Error = 2");
         }
@@ -348,7 +348,7 @@ internal class ScaleSearchList
                 t1.tcp.GetStream().BeginRead(t1.buff, 0, Cnt, Receive_Callback, t1);
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
             lock (log_str) log_str.Add("Error = 4");
         }
@@ -388,7 +388,7 @@ internal class ScaleSearchList
                 }
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
             lock (log_str) log_str.Add("Error = 5");
         }
@@ -426,7 +426,7 @@ internal class ScaleSearchList
 
         return sl;
     }
-    #endregion public List<ScaleData> GetScales(int port)
+    #endregion public List<ScaleData> GetScales(int port, bool IsIP, bool IsCOM, bool IsAdapter)
 
     #region public List<ScaleData> GetScales()
     /// <summary>
@@ -453,7 +453,7 @@ internal class ScaleSearchList
     {
         return GetScales(5001, !IsCom, IsCom, false);
     }
-    #endregion public List<ScaleData> GetScales(int port)
+    #endregion public List<ScaleData> GetScales(bool IsCom)
 
     #region private void GetListIP(bool IsIP, bool IsCOM, bool isAdapter)
     /// <summary>
@@ -487,29 +487,27 @@ internal class ScaleSearchList
                     String port = portEN[i];
                     // port is declared inside the loop, so each thread captures its own name
                     // rather than the last one.
-                    Thread Threadl1 = new Thread(() => ProcessTestCom(port));
-                    Threadl1.IsBackground = true;
-                    Threadl1.Start();
-                    tlist.Add(Threadl1);
+                    Thread threadCom = new Thread(() => ProcessTestCom(port));
+                    threadCom.IsBackground = true;
+                    threadCom.Start();
+                    tlist.Add(threadCom);
                 }
             }
         #endregion COM
         // Gives the serial threads time to start before their state is checked.
         System.Threading.Thread.Sleep(2000);
         int cnt = 0;
-        bool uk = false;
             do
             {
-                bool Complette = true;
+                bool complete = true;
                 foreach (Thread thrl in tlist)
                 {
                     if (thrl.IsAlive)
-                        Complette = false;
+                        complete = false;
                 }
-                uk = Complette;
                 Thread.Sleep(1000);
 
-                if (uk) break;
+                if (complete) break;
                 cnt++;
             } while (cnt <= 15);
             // The connections are closed after the wait, because the entries hold the TcpClient
@@ -544,7 +542,7 @@ internal class ScaleSearchList
         return TestCom(comport, 57600, Parity.None);
     }
     #endregion private bool TestCom(String comport)
-    #region private bool TestCom(String comport)
+    #region private bool TestCom(String comport, int boude, Parity _par)
     /// <summary>
     /// Sends 0x00 once and waits 200 ms before a single read of up to 34 bytes with a 300 ms
     /// timeout. The entry is added before the send, so every port that opens is listed, once for
@@ -573,7 +571,7 @@ internal class ScaleSearchList
             lock (ip_datalist)
             {
                 // Records which of the two line speeds this entry was probed at.
-                t1.mScaleData.Is57600 = boude == 57600 ? true : false;
+                t1.mScaleData.Is57600 = boude == 57600;
                 ip_datalist.Add(t1);
                 lock (log_str) log_str.Add(String.Format("{0}:{1},Send 00", comport, boude));
             }
@@ -609,7 +607,7 @@ internal class ScaleSearchList
         }
         return false;
     }
-    #endregion private bool TestCom(String comport)
+    #endregion private bool TestCom(String comport, int boude, Parity _par)
     #region private void ProcessTestCom(String comport)
     /// <summary>
     /// Tries 4800 baud with even parity only when the 57600 baud, no-parity probe fails.
@@ -643,12 +641,11 @@ internal class ScaleSearchList
         for (int i = 0; i < ipl.Count; i++)
         {
             byte[] ip_int = ipl[i].GetAddressBytes();
-            byte[] id_p = new byte[4] { ip_int[0], ip_int[1], ip_int[2], ip_int[3] };
             for (int j = 1; j < 255; j++)
             {
                 try
                 {
-                    IPAddress cur_ip = IPAddress.Parse(string.Format("{0}.{1}.{2}.{3}", id_p[0], id_p[1], id_p[2], j));
+                    IPAddress cur_ip = IPAddress.Parse(string.Format("{0}.{1}.{2}.{3}", ip_int[0], ip_int[1], ip_int[2], j));
                     Ping pingSender = new Ping();
                     pingSender.PingCompleted += new PingCompletedEventHandler(pingSender_Complete);
                     byte[] buffer = Encoding.ASCII.GetBytes(".............................");
@@ -688,15 +685,11 @@ internal class ScaleSearchList
                 try
                 {
                     udp = new UdpClient();
-                    ScalesSyrifenLocal g1 = new ScalesSyrifenLocal();
+                    ScalesSyrifenLocal coder = new ScalesSyrifenLocal();
 
-                    String s = lip[w].ToString();
-                    Char[] charSeparators = new Char[] { '.', ',', ':', ';' };
-                    s.Split(charSeparators);
-
-                    byte[] localData; ;
+                    byte[] localData;
                     IPEndPoint endP = new IPEndPoint(IPAddress.Broadcast, IPPort);
-                    g1.CodeData(0,out localData);
+                    coder.CodeData(0,out localData);
                     udp.Send(localData, localData.Length, endP);
                     UdpState UDPstate = new UdpState();
                     UDPstate.e = endP;
