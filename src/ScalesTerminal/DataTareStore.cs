@@ -99,9 +99,8 @@ namespace ScalesTerminal
             try
             {
                 IFormatter _formatter = new BinaryFormatter();
-                ScalesDataStore _data = new ScalesDataStore();
                 
-                _formatter.Serialize(_fs, (List<TareData>)mList);
+                _formatter.Serialize(_fs, mList);
 
                 _fs.Close();
             }

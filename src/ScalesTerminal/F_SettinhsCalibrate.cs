@@ -96,7 +96,7 @@ namespace ScalesTerminal
                 // Stored values are grams and are shown in kilograms with 1–3 decimals. The
                 // decimal separator follows the current culture. Example: 1500 shows as 1.5 and
                 // 250 shows as 0.25.
-                dGrid.Rows.Add(new object[] { String.Format("{0:0.0##}", (double)(t.TareValue/1000.0)), t.TareDescription });
+                dGrid.Rows.Add(new object[] { String.Format("{0:0.0##}", t.TareValue/1000.0), t.TareDescription });
                 dGrid.Rows[dGrid.Rows.Count - 1].ReadOnly = true;
             }
             
@@ -710,8 +710,7 @@ namespace ScalesTerminal
         private int SetTare(int iTare)
         {
             // A nonzero result is treated as a failure by both callers.
-            int flErr = mParent.SetTare(iTare);
-            return flErr;
+            return mParent.SetTare(iTare);
         }
 
         private void dGrid_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -743,7 +742,7 @@ namespace ScalesTerminal
 
                 if (SetTare(newTare) != 0)
                 {
-                    ShowError(String.Format("Ошибка установки тары."));
+                    ShowError("Ошибка установки тары.");
                     return;
                 }
             }
