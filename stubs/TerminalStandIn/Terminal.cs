@@ -16,7 +16,7 @@ namespace TerminalStandIn
 {
     public class Terminal : IDisposable
     {
-        const byte GET_INFO = 0, ASK_INFO = 1, GET_NAME = 32, ACK_NAME = 33, SET_SCALE_NAME = 34;
+        const byte GET_INFO = 0, ACK_INFO = 1, GET_NAME = 32, ACK_NAME = 33, SET_SCALE_NAME = 34;
         const byte GET_SYRIFEN = 35, ACK_SYRIFEN = 36, GET_SCALE_IDS = 37, ACK_SCALE_IDS = 38;
         const byte TCP_ACK_SET = 39, TCP_ERROR = 40, GET_SCALE_INFO = 41, ACK_SCALE_INFO = 42;
         const byte TCP_SET_RS232 = 44, GET_ETHERNET = 45, ACK_GET_ETHERNET = 46, TCP_GET_RS232 = 47;
@@ -221,7 +221,7 @@ namespace TerminalStandIn
             switch (_command)
             {
                 case GET_INFO:
-                    return Reply(ASK_INFO, new byte[] { 0, 0, 0x10, 0x03, 0x01 }.Concat(Int(mSerialID))
+                    return Reply(ACK_INFO, new byte[] { 0, 0, 0x10, 0x03, 0x01 }.Concat(Int(mSerialID))
                         .Concat(new byte[] { 3, 0, 0 }).Concat(Int(CalCode)).Concat(new byte[] { 2, 3, 1 }).Concat(new byte[7]));
                 case GET_SCALE_INFO:
                     return Reply(ACK_SCALE_INFO, mSerialNumber.Concat(new byte[] { 0x10, 0x03, 0x01 }).Concat(mDate)
